@@ -115,10 +115,10 @@ namespace USBSecure_V1._0
                             {
                                 anzUsers++;
                             }
-                            // A line counts only if it is not blank and has no '#' anywhere in it,
-                            // so a line with a trailing '#' remark is skipped too.
+                            // A line counts only if it is not blank and not a '#' remark line; a
+                            // line with a trailing '#' remark counts.
                             if (!string.IsNullOrWhiteSpace(line)
-                                && !line.Contains('#'))
+                                && !line.Trim().StartsWith("#"))
                             {
                                 anzZeilen++;
                                 // For any other config name, every counted line is also counted as

@@ -31,6 +31,7 @@ namespace USBSecure_V1._0 {
 			ButtonClose.Content = GetLanguageString("Schließen");
 			ExpanderGeraete.Header = GetLanguageString("Geräte hinzufügen");
 			LabelText.Content = GetLanguageString("Geräte des neuen Benutzers:");
+			ButtonLoeschen.Content = GetLanguageString("Löschen");
 			
 			// Close is both the default and the cancel button, so Enter and Escape both close the
 			// dialog.
@@ -166,10 +167,11 @@ namespace USBSecure_V1._0 {
 					mainWindowRef.file_changed = false;
 				}
 				
-				// The user count leaves out two entries of the name list. For example, 7 names
-				// give 5 users. Below 2 names the old count is kept.
+				// The user count leaves out the whole-file entry, and in usb.cfg the AllUsers
+				// entry too. For example, 7 names give 5 users in usb.cfg and 6 in cd.cfg. Below
+				// 2 names the old count is kept.
 				if (mainWindowRef.name.Count >= 2) {
-					mainWindowRef.anzahl_benutzer = mainWindowRef.name.Count - 2;
+					mainWindowRef.anzahl_benutzer = mainWindowRef.name.Count - (MainWindow.cfg_file == "usb.cfg" ? 2 : 1);
 				}
 				mainWindowRef.LabelDateiname.Content = "  " + mainWindowRef.anzahl_benutzer + GetLanguageString(" Benutzer   |   ") + mainWindowRef.path;
 				
@@ -276,9 +278,9 @@ namespace USBSecure_V1._0 {
 				ReturnString = "Added user successfully."; return ReturnString;
 			}
 			
-			if (ToTranslate == "")
+			if (ToTranslate == "Löschen")
 			{
-				ReturnString = ""; return ReturnString;
+				ReturnString = "Clear"; return ReturnString;
 			}
 			
 			if (ToTranslate == "")

@@ -114,6 +114,7 @@ namespace USBSecure_V1._0
             MenuItemShowHelp.Header = GetLanguageString("_Hilfe anzeigen");
             MenuItemAbout.Header = GetLanguageString("_Über USBSecure Professional...");
             MenuItemEvaluation.Header = GetLanguageString("_Auswertung starten...");
+            MenuItemCfgDateiErstellen.Header = GetLanguageString("_cfg-Datei erstellen...");
             ButtonSpeichern.Content = GetLanguageString("Speichern");
             LabelWarning.Content = GetLanguageString("Datei enthält keinen AllUsers-Bereich");
             ImageUSB.ToolTip = GetLanguageString("USB-Berechtigungen anzeigen");
@@ -1650,8 +1651,9 @@ namespace USBSecure_V1._0
             }
             else if (changeResult == "cancel")
             {
-                // Cancel keeps the window open, but the flag file below is still removed.
+                // Cancel keeps the window open, and with it the flag file below.
                 e.Cancel = true;
+                return;
             }
             try
             {
@@ -1915,7 +1917,7 @@ namespace USBSecure_V1._0
         /// </summary>     
         public void SearchUser()
         {
-            string text_to_find = TextBoxSuche.Text;
+            string text_to_find = TextBoxSuche.Text.ToLower();
 
             searched_textblock = new StringCollection();
             searched_names = new StringCollection();
@@ -1951,9 +1953,9 @@ namespace USBSecure_V1._0
                         temp_sortednames_withoutLDAPPrefix = sortednames[i].Replace("@domain", "");
                     }
                 }
-                // Prefix match only. Example: "an" finds "[anna]" but not "[joanna]". The search
-                // text is not lower-cased, while the first name form is.
-                if (sortednames[i].ToLower().Trim('[', ']').StartsWith(text_to_find) || temp_sortednames_withoutLDAPPrefix.Trim('[', ']').StartsWith(text_to_find))
+                // Prefix match only, in lower case. Example: "An" finds "[anna]" but not
+                // "[joanna]".
+                if (sortednames[i].ToLower().Trim('[', ']').StartsWith(text_to_find) || temp_sortednames_withoutLDAPPrefix.ToLower().Trim('[', ']').StartsWith(text_to_find))
                 {
                     searched_textblock.Add(sortedtextblock[i]);
                     searched_names.Add(sortednames[i]);
@@ -2417,6 +2419,7 @@ namespace USBSecure_V1._0
 
                     // A fresh copy overwrites any earlier ".copy" in the Backup folder. Notepad
                     // opens the copy, not the live file.
+                    Directory.CreateDirectory(dir + @"\Backup");
                     File.Copy(path, dir + @"\Backup" + "\\" + filename + ".copy", true);
                 }
             }
@@ -3179,9 +3182,9 @@ namespace USBSecure_V1._0
                 }
 
 
-                else if (ToTranslate == "")
+                else if (ToTranslate == "_cfg-Datei erstellen...")
                 {
-                    GermanTranslate = "";
+                    GermanTranslate = "_Create cfg file...";
                     return GermanTranslate;
                 }
                 else if (ToTranslate == "")
