@@ -616,8 +616,8 @@ namespace USBSecure_V1._0
                         SortUsers();
 
                         // File layout on save: the header text, then every block from index 1 in
-                        // sorted order. For usb.cfg, each block is trimmed and followed by one
-                        // blank line.
+                        // sorted order. Each block is trimmed, then closed with one line break, and
+                        // for usb.cfg followed by one blank line.
                         sw.Write(anfang_text.Replace("\n", Environment.NewLine));
 
                         for (int i = 1; i < sortedtextblock.Count; i++)
@@ -629,14 +629,15 @@ namespace USBSecure_V1._0
                             }
                             else
                             {
-                                text += sortedtextblock[i];
+                                text += sortedtextblock[i].TrimEnd('\n', '\r');
+                                text += "\n";
                             }
                         }
                     }
 
-                    // Every '\n' is written as Environment.NewLine, so stored text uses bare '\n'
-                    // throughout.
-                    sw.Write(text.Replace("\n", Environment.NewLine));
+                    // Every '\n' is written as Environment.NewLine. Carriage returns left by the text
+                    // box are dropped first, so "\r\n" is not written as "\r\r\n".
+                    sw.Write(text.Replace("\r", "").Replace("\n", Environment.NewLine));
                     text = "";
 
                     sw.Close();
@@ -1069,6 +1070,7 @@ namespace USBSecure_V1._0
                         }
                         deleted_users_count++;
 
+                        anzahl_benutzer = 0;
                         if (name.Count >= 2)
                         {
 
@@ -1415,6 +1417,7 @@ namespace USBSecure_V1._0
             else if (changeResult == "cancel")
             {
                 cfg_file_active = buffer;
+                otherFileSelected = false;
                 return;
             }
             if (changeResult == "cancel")
@@ -1464,6 +1467,7 @@ namespace USBSecure_V1._0
             else if (changeResult == "cancel")
             {
                 cfg_file_active = buffer;
+                otherFileSelected = false;
                 return;
             }
             if (changeResult == "cancel")
@@ -1510,6 +1514,7 @@ namespace USBSecure_V1._0
             else if (changeResult == "cancel")
             {
                 cfg_file_active = buffer;
+                otherFileSelected = false;
                 return;
             }
             TextBoxSuche.Text = ""; if (FileExist()) { sr.Close(); }
@@ -1547,6 +1552,7 @@ namespace USBSecure_V1._0
             else if (changeResult == "cancel")
             {
                 cfg_file_active = buffer;
+                otherFileSelected = false;
                 return;
             }
             TextBoxSuche.Text = ""; if (FileExist()) { sr.Close(); }
@@ -1583,6 +1589,7 @@ namespace USBSecure_V1._0
             else if (changeResult == "cancel")
             {
                 cfg_file_active = buffer;
+                otherFileSelected = false;
                 return;
             }
             TextBoxSuche.Text = ""; if (FileExist()) { sr.Close(); }
@@ -1619,6 +1626,7 @@ namespace USBSecure_V1._0
             else if (changeResult == "cancel")
             {
                 cfg_file_active = buffer;
+                otherFileSelected = false;
                 return;
             }
             TextBoxSuche.Text = ""; if (FileExist()) { sr.Close(); }
@@ -2772,8 +2780,9 @@ namespace USBSecure_V1._0
             int anzBenutzer = 0;
 
             // With the AllUsers block at index 1, that block and entry 0 are not users. Example:
-            // {usb.cfg, [AllUsers], [a], [b]} gives 4 - 2 = 2. Requires at least two names.
-            if (name[1].ToLower() == "[allusers]")
+            // {usb.cfg, [AllUsers], [a], [b]} gives 4 - 2 = 2. After a delete, names have no
+            // brackets, so they are trimmed before the compare. Requires at least two names.
+            if (name[1].ToLower().Trim('[', ']') == "allusers")
             {
                 anzBenutzer = name.Count - 2;
             }
