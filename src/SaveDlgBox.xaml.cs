@@ -53,6 +53,7 @@ namespace USBSecure_V1._0
             ProgressBarSave.Value = this.counter * multiplikator;
             if (this.counter > max_counter)
             {
+                ((DispatcherTimer)sender).Stop();
                 this.Close();
             }
         }

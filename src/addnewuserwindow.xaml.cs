@@ -60,7 +60,7 @@ namespace USBSecure_V1._0 {
 			// trimmed and both sides upper-cased, so "[Bob]" and "bob" count as the same user.
 			for (int i = 1; i < mainWindowRef.name.Count; i++)
 			{
-				if (string.Compare(mainWindowRef.name[i].Trim(new Char[] { '[', ']' }).ToUpper(), str.ToUpper()) == 0)
+				if (string.Compare(mainWindowRef.name[i].Trim(new Char[] { '[', ']' }).ToUpper(), str.Trim(new Char[] { '[', ']' }).ToUpper()) == 0)
 				{
 					string str3 = GetLanguageString("Ein Benutzer '") + TextBoxUserName.Text + GetLanguageString("' existiert bereits.");
 					string str4 = "Information";

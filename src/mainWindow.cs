@@ -517,12 +517,6 @@ namespace USBSecure_V1._0
                         return;
                     }
 
-                    // The backup copy above must come before this line, because FileMode.Truncate
-                    // empties the file on open. sr is closed first so the file can be reopened for
-                    // writing.
-                    fs = File.Open(path, FileMode.Truncate, FileAccess.ReadWrite, FileShare.Read);
-
-                    StreamWriter sw = new StreamWriter(fs, Encoding.Default);
                     // Entry 0 is the whole file, so the text box content is written as is.
                     // Carriage returns are dropped and trailing newlines trimmed. They are
                     // restored as Environment.NewLine on write.
@@ -618,7 +612,7 @@ namespace USBSecure_V1._0
                         // File layout on save: the header text, then every block from index 1 in
                         // sorted order. Each block is trimmed, then closed with one line break, and
                         // for usb.cfg followed by one blank line.
-                        sw.Write(anfang_text.Replace("\n", Environment.NewLine));
+                        text = anfang_text;
 
                         for (int i = 1; i < sortedtextblock.Count; i++)
                         {
@@ -635,12 +629,17 @@ namespace USBSecure_V1._0
                         }
                     }
 
-                    // Every '\n' is written as Environment.NewLine. Carriage returns left by the text
-                    // box are dropped first, so "\r\n" is not written as "\r\r\n".
-                    sw.Write(text.Replace("\r", "").Replace("\n", Environment.NewLine));
+                    // The file is opened only now that the text is built, and after the backup copy
+                    // above, because FileMode.Truncate empties it on open. sr is closed first so the
+                    // file can be reopened for writing.
+                    fs = File.Open(path, FileMode.Truncate, FileAccess.ReadWrite, FileShare.Read);
+                    using (StreamWriter sw = new StreamWriter(fs, Encoding.Default))
+                    {
+                        // Every '\n' is written as Environment.NewLine. Carriage returns left by the
+                        // text box are dropped first, so "\r\n" is not written as "\r\r\n".
+                        sw.Write(text.Replace("\r", "").Replace("\n", Environment.NewLine));
+                    }
                     text = "";
-
-                    sw.Close();
 
                     user_deleted = false;
                     user_added = false;
@@ -687,6 +686,7 @@ namespace USBSecure_V1._0
             // save.
             if (savingIndex < 0 || savingIndex > ListBoxWahl.Items.Count)
             {
+                saveWithoutAsking = false;
                 return;
             }
            
@@ -805,9 +805,14 @@ namespace USBSecure_V1._0
                         }
                         if (found) break;
                     }
-                    if (cfg_file != "usb.cfg" && !first_time)
+                    // Outside usb.cfg the hit being left is written back at its name's place in
+                    // sortedtextblock: only while the text box still holds that hit, since altindex
+                    // may stem from the list before the search, and never with the whole file that
+                    // choosing hit 0 puts in TB_alttext.
+                    if (cfg_file != "usb.cfg" && !first_time && altindex < searched_names.Count
+                        && TB_alttext.StartsWith(searched_names[altindex]) && TB_alttext != textblock[0])
                     {
-                        sortedtextblock[altindex + 1] = TB_alttext;
+                        sortedtextblock[sortednames.IndexOf(searched_names[altindex])] = TB_alttext;
                         searched_textblock[altindex] = TB_alttext;
                     }
                 }
@@ -885,7 +890,7 @@ namespace USBSecure_V1._0
                         {
                             try
                             {
-                                File.Create(fileInUsePath);
+                                File.Create(fileInUsePath).Close();
                             }
                             catch (Exception es2)
                             {
@@ -1257,28 +1262,29 @@ namespace USBSecure_V1._0
             // Einlesen
             try
             {
-                StreamReader sr = new StreamReader(path_cfg + "\\USBSecure.ini", Encoding.Default);
-                while (sr.Peek() != -1)
+                using (StreamReader sr = new StreamReader(path_cfg + "\\USBSecure.ini", Encoding.Default))
                 {
-                    line = sr.ReadLine();
-
-                    // The server name comes from the first six characters reading "server",
-                    // case-insensitive, after leading blanks. The value is the text after '='.
-                    // Example: "Server = fs01" gives "fs01". If several lines match, the last one
-                    // wins.
-                    if (line.Length > 5)
+                    while (sr.Peek() != -1)
                     {
-                        if (line.TrimStart().ToLower().Substring(0, 6) == "server")
+                        line = sr.ReadLine();
+
+                        // The server name comes from the first six characters reading "server",
+                        // case-insensitive, after leading blanks. The value is the text after '='.
+                        // Example: "Server = fs01" gives "fs01". If several lines match, the last one
+                        // wins.
+                        if (line.TrimStart().Length > 5)
                         {
-                            int findVar = line.IndexOf("=");
-                            if (findVar > -1)
+                            if (line.TrimStart().ToLower().Substring(0, 6) == "server")
                             {
-                                server = line.Substring((findVar + 1)).Trim();
+                                int findVar = line.IndexOf("=");
+                                if (findVar > -1)
+                                {
+                                    server = line.Substring((findVar + 1)).Trim();
+                                }
                             }
                         }
                     }
                 }
-                sr.Close();
             }
             catch (Exception ess) { };
 
@@ -2433,6 +2439,8 @@ namespace USBSecure_V1._0
             }
             catch (Exception esPush)
             {
+                MessageBox.Show(esPush.Message);
+                return;
             }
 
             if (File.Exists(dir + @"\Backup" + "\\" + filename + ".copy"))
@@ -2544,12 +2552,16 @@ namespace USBSecure_V1._0
                 try
                 {
                     // Applying rules means dropping an empty "<computer>.flag" into the
-                    // ServiceRestart folder of the DevicesRW$ share. Any write error is ignored.
+                    // ServiceRestart folder of the DevicesRW$ share. A write error is shown, and
+                    // nothing is reported as applied.
                     StreamWriter fileInUse_flag = new StreamWriter(@"\\" + server + "\\DevicesRW$\\ServiceRestart\\" + ComboBoxApply.Text + ".flag", false, Encoding.Default);
                     fileInUse_flag.Close();
                 }
                 catch (Exception esdd)
-                { }
+                {
+                    MessageBox.Show(esdd.Message);
+                    return;
+                }
 
                 SaveDlgBox dlg2 = new SaveDlgBox("slow");
                 dlg2.LabelText.Content = GetLanguageString("Konfiguration wird auf '") + ComboBoxApply.Text + GetLanguageString("' angewendet...");
@@ -2637,9 +2649,12 @@ namespace USBSecure_V1._0
 
         private void Shortcut_ClickCtrlS(object sender, ExecutedRoutedEventArgs e)
         {
-            savedWithCtrlS = true;
-            ConfigSpeichern();
-            savedWithCtrlS = false;
+            if (ButtonSpeichern.IsEnabled)
+            {
+                savedWithCtrlS = true;
+                ConfigSpeichern();
+                savedWithCtrlS = false;
+            }
         }
 
         private void Read_ComboBoxHistory()
