@@ -884,7 +884,7 @@ namespace USBSecure_V1._0
                             stream.Close();
                         }
                     }
-                    catch (Exception es)
+                    catch (Exception)
                     {
                         if (File.Exists(fileInUsePath) == false)
                         {
@@ -892,7 +892,7 @@ namespace USBSecure_V1._0
                             {
                                 File.Create(fileInUsePath).Close();
                             }
-                            catch (Exception es2)
+                            catch (Exception)
                             {
 
                             }
@@ -1231,7 +1231,7 @@ namespace USBSecure_V1._0
                 {
                     System.IO.File.Copy(sourcePath, backupPath);
                 }
-                catch (Exception esFC)
+                catch (Exception)
                 {
                 }
             }
@@ -1286,7 +1286,7 @@ namespace USBSecure_V1._0
                     }
                 }
             }
-            catch (Exception ess) { };
+            catch (Exception) { };
 
             if (server != "")
             {
@@ -1673,7 +1673,7 @@ namespace USBSecure_V1._0
             {
                 if (File.Exists(fileInUsePath)) File.Delete(fileInUsePath);
             }
-            catch (Exception es2) { };
+            catch (Exception) { };
         }
 
         /// <summary>
@@ -2018,7 +2018,7 @@ namespace USBSecure_V1._0
                     SearchUser();
                     ListBoxWahl.SelectedIndex = 0;
                 }
-                catch (Exception es) { }
+                catch (Exception) { }
             }
         }
 
@@ -2437,9 +2437,9 @@ namespace USBSecure_V1._0
                     File.Copy(path, dir + @"\Backup" + "\\" + filename + ".copy", true);
                 }
             }
-            catch (Exception esPush)
+            catch (Exception exp)
             {
-                MessageBox.Show(esPush.Message);
+                MessageBox.Show(exp.Message);
                 return;
             }
 
@@ -2557,9 +2557,9 @@ namespace USBSecure_V1._0
                     StreamWriter fileInUse_flag = new StreamWriter(@"\\" + server + "\\DevicesRW$\\ServiceRestart\\" + ComboBoxApply.Text + ".flag", false, Encoding.Default);
                     fileInUse_flag.Close();
                 }
-                catch (Exception esdd)
+                catch (Exception exp)
                 {
-                    MessageBox.Show(esdd.Message);
+                    MessageBox.Show(exp.Message);
                     return;
                 }
 
@@ -2597,7 +2597,7 @@ namespace USBSecure_V1._0
                     }
                     ford23.Close();
                 }
-                catch (Exception esd2)
+                catch (Exception)
                 { }
 
                 ComboBoxApply.Text = backup;
@@ -2668,7 +2668,7 @@ namespace USBSecure_V1._0
                     ComboBoxApply.Items.Add(comboBoxHistoryItems[i]);
                 }
             }
-            catch (Exception calc) { };
+            catch (Exception) { };
 
         }
 
