@@ -62,9 +62,7 @@ namespace USBSecure_V1._0 {
 			{
 				if (string.Compare(mainWindowRef.name[i].Trim(new Char[] { '[', ']' }).ToUpper(), str.Trim(new Char[] { '[', ']' }).ToUpper()) == 0)
 				{
-					string str3 = GetLanguageString("Ein Benutzer '") + TextBoxUserName.Text + GetLanguageString("' existiert bereits.");
-					string str4 = "Information";
-					System.Windows.MessageBox.Show(str3, str4, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+					System.Windows.MessageBox.Show(GetLanguageString("Ein Benutzer '") + TextBoxUserName.Text + GetLanguageString("' existiert bereits."), "Information", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 					TextBoxUserName.Focus();
 					TextBoxUserName.SelectAll();
 					return;
@@ -77,9 +75,7 @@ namespace USBSecure_V1._0 {
 			// compared against every entry.
 			if (str == "")
 			{
-				string str5 = GetLanguageString("Bitte einen Namen eingeben.");
-				string str6 = "Information";
-				System.Windows.MessageBox.Show(str5, str6, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+				System.Windows.MessageBox.Show(GetLanguageString("Bitte einen Namen eingeben."), "Information", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 				return;
 			}
 			else
@@ -126,7 +122,7 @@ namespace USBSecure_V1._0 {
 				// Daten des neuen Benutzers erweitern
 				mainWindowRef.name.Add(str);
 				if (MainWindow.cfg_file == "usb.cfg") {
-					mainWindowRef.textblock.Add(str + "\n" + str1 + "");
+					mainWindowRef.textblock.Add(str + "\n" + str1);
 				} else
 				{
 					mainWindowRef.textblock[0] = mainWindowRef.textblock[0].Replace(mainWindowRef.textblock[0], mainWindowRef.anfang_text);

@@ -648,11 +648,6 @@ namespace USBSecure_V1._0
                     dlg2.Title = GetLanguageString("Konfiguration speichern");
                     dlg2.ShowDialog();
 
-                    if (dlg2.DialogResult.HasValue)
-                    {
-                        var shouldWeClose = dlg2.DialogResult.Value;
-                    }
-
                     gl_TextHasChanged = false;
                     ButtonSpeichern.FontWeight = FontWeights.Normal;
                 }
@@ -2165,7 +2160,7 @@ namespace USBSecure_V1._0
                 sortedtextblock[index] = TextBoxAusgabe.Text;
             }
 
-            List<string> sortedListhelper = new List<string>(sortedtextblock.ToList<string>());
+            List<string> sortedListhelper = sortedtextblock.ToList();
             bool found = false;
             int userCount = 0;
             for (int i = 1; i < sortedListhelper.Count; i++)
@@ -2223,7 +2218,6 @@ namespace USBSecure_V1._0
                 sortedtextblock[index] = TextBoxAusgabe.Text;
             }
 
-            List<string> sortedListhelper = new List<string>(sortedtextblock.ToList<string>());
             bool found = false;
             int u_fa_count = 0;
             for (int i = 1; i < textblock.Count; i++)
@@ -2568,11 +2562,6 @@ namespace USBSecure_V1._0
                 dlg2.Title = GetLanguageString("Konfiguration anwenden");
                 dlg2.ShowDialog();
 
-                if (dlg2.DialogResult.HasValue)
-                {
-                    var shouldWeClose = dlg2.DialogResult.Value;
-                }
-                string backup_y = ComboBoxApply.Text;
                 // Keeps the history most-recent-first without duplicates. Every case-insensitive
                 // match is removed, then the entry is re-inserted at the top.
                 for (int i = 0; i < ComboBoxApply.Items.Count; i++)
@@ -2582,7 +2571,7 @@ namespace USBSecure_V1._0
                         ComboBoxApply.Items.RemoveAt(i);
                     }
                 }
-                ComboBoxApply.Items.Insert(0, backup_y);
+                ComboBoxApply.Items.Insert(0, backup);
 
 
                 try
@@ -2722,13 +2711,6 @@ namespace USBSecure_V1._0
 
             dlg.LabelVersion.Content = "USBSecure Professional " + USBSecure_Version;
             dlg.ShowDialog();
-
-            if (dlg.DialogResult.HasValue)
-            {
-                var shouldWeClose = dlg.DialogResult.Value;
-            }
-
-
         }
 
         private void MenuItemSearch_Click(object sender, RoutedEventArgs e)
@@ -3325,8 +3307,7 @@ namespace USBSecure_V1._0
 
         private void GetOsDefaultLanguage()
         {
-            RegistryKey rk2 = Registry.LocalMachine;
-            RegistryKey sk2 = rk2.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Nls\Language");
+            RegistryKey sk2 = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Nls\Language");
 
             if (sk2.GetValue("InstallLanguage").ToString() == "0407")
             {

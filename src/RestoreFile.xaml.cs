@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
-using System.IO;
 using System.Text.RegularExpressions;
 
 
@@ -67,8 +66,6 @@ namespace USBSecure_V1._0
         {
             if (Directory.Exists(path))
             {
-                var files = Directory.GetFiles(path);
-                
                 foreach (System.IO.FileInfo fi in Directory.GetFiles(path, "*.cfg").Select(fn => new System.IO.FileInfo(fn)).OrderByDescending(f => f.CreationTime))
                 {
                     string sFullPath = fi.ToString();
@@ -105,7 +102,7 @@ namespace USBSecure_V1._0
                             }
                         }
                     
-                        foreach (string line in File.ReadAllLines(@sFullPath))
+                        foreach (string line in File.ReadAllLines(sFullPath))
                         {
                             // For usb.cfg the user count is the number of [section] headers other
                             // than [allusers].
@@ -139,7 +136,7 @@ namespace USBSecure_V1._0
                             Datum = sDate,
                             AnzBenutzer = anzUsers.ToString(),
                             AnzZeilen = anzZeilen.ToString(),
-                            SavedByUser = this.GetSavedUserFromFile(@sFullPath)
+                            SavedByUser = this.GetSavedUserFromFile(sFullPath)
                         });
                     }
                     // Listing stops after 15 matching backups unless "show all" is checked.
@@ -208,7 +205,7 @@ namespace USBSecure_V1._0
                 // The main window's reader is closed first. FileMode.Create then truncates the
                 // live file, and other processes can still read it while it is written.
                 mainWindowRef.sr.Close();
-                StreamWriter newSW = new StreamWriter(File.Open(@sMainPath, FileMode.Create, FileAccess.ReadWrite, FileShare.Read), Encoding.Default);
+                StreamWriter newSW = new StreamWriter(File.Open(sMainPath, FileMode.Create, FileAccess.ReadWrite, FileShare.Read), Encoding.Default);
                 newSW.Write(sContent);
                 newSW.Close();
 
