@@ -50,17 +50,17 @@ namespace USBSecure_V1._0 {
 		
 		private void ButtonUserJetztSpeichern()
 		{
-			string str = TextBoxUserName.Text;
-			string str1;
+			string benutzername = TextBoxUserName.Text;
+			string geraeteText;
 			int selectedIndex;
-			string str2;
+			string gesamtText;
 			
 			
 			// The loop starts at 1, so entry 0 is never checked for duplicates. Brackets are
 			// trimmed and both sides upper-cased, so "[Bob]" and "bob" count as the same user.
 			for (int i = 1; i < mainWindowRef.name.Count; i++)
 			{
-				if (string.Compare(mainWindowRef.name[i].Trim(new Char[] { '[', ']' }).ToUpper(), str.Trim(new Char[] { '[', ']' }).ToUpper()) == 0)
+				if (string.Compare(mainWindowRef.name[i].Trim(new Char[] { '[', ']' }).ToUpper(), benutzername.Trim(new Char[] { '[', ']' }).ToUpper()) == 0)
 				{
 					System.Windows.MessageBox.Show(GetLanguageString("Ein Benutzer '") + TextBoxUserName.Text + GetLanguageString("' existiert bereits."), "Information", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 					TextBoxUserName.Focus();
@@ -69,33 +69,33 @@ namespace USBSecure_V1._0 {
 				}
 			}
 			
-			str1 = "";
+			geraeteText = "";
 			
 			// The empty check runs only after the duplicate scan, so an empty name is first
 			// compared against every entry.
-			if (str == "")
+			if (benutzername == "")
 			{
 				System.Windows.MessageBox.Show(GetLanguageString("Bitte einen Namen eingeben."), "Information", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 				return;
 			}
 			else
 			{
-				str = TextBoxUserName.Text.Trim(new Char[] { '[', ']' });
+				benutzername = TextBoxUserName.Text.Trim(new Char[] { '[', ']' });
 				// Only a "usb.cfg" configuration wraps names in square brackets; other files store
 				// the bare name.
 				if (MainWindow.cfg_file == "usb.cfg")
 				{
-					str = "[" + str + "]";
+					benutzername = "[" + benutzername + "]";
 				}
 				if (TextBoxUserText.Text == "")
 				{
-					str1 = "\n";
+					geraeteText = "\n";
 				}
 				else
 				{
 					// Carriage returns are stripped so the block uses "\n" line ends only, and
 					// "\n\n" ends it with a blank line.
-					str1 = TextBoxUserText.Text.Replace("\r", "") + "\n\n";
+					geraeteText = TextBoxUserText.Text.Replace("\r", "") + "\n\n";
 				}
 				
 				mainWindowRef.textbox_sucht = false;
@@ -120,27 +120,27 @@ namespace USBSecure_V1._0 {
 					mainWindowRef.textblock[selectedIndex] = mainWindowRef.TextBoxAusgabe.Text;
 				}
 				// Daten des neuen Benutzers erweitern
-				mainWindowRef.name.Add(str);
+				mainWindowRef.name.Add(benutzername);
 				if (MainWindow.cfg_file == "usb.cfg") {
-					mainWindowRef.textblock.Add(str + "\n" + str1);
+					mainWindowRef.textblock.Add(benutzername + "\n" + geraeteText);
 				} else
 				{
 					mainWindowRef.textblock[0] = mainWindowRef.textblock[0].Replace(mainWindowRef.textblock[0], mainWindowRef.anfang_text);
-					mainWindowRef.textblock.Add(str + "\n");
+					mainWindowRef.textblock.Add(benutzername + "\n");
 				}
 				mainWindowRef.SortUsers();
-				str2 = "";
+				gesamtText = "";
 				if (mainWindowRef.anfang_text != "")
 				{
-					str2 = mainWindowRef.anfang_text;
+					gesamtText = mainWindowRef.anfang_text;
 				}
 				// Block 0 is rebuilt as the header text followed by every sorted block from index
 				// 1 on.
 				for (int j = 1; j < mainWindowRef.sortedtextblock.Count; j++)
 				{
-					str2 += mainWindowRef.sortedtextblock[j];
+					gesamtText += mainWindowRef.sortedtextblock[j];
 				}
-				mainWindowRef.textblock[0] = str2;
+				mainWindowRef.textblock[0] = gesamtText;
 				mainWindowRef.file_changed = true;
 				mainWindowRef.SortUsers();
 				
@@ -148,7 +148,7 @@ namespace USBSecure_V1._0 {
 				// The list box shows names without brackets, so the bracketed name is trimmed
 				// before it is looked up. If it is not found, the first entry is selected.
 				selectedIndex = mainWindowRef.ListBoxWahl.Items.IndexOf(
-					str.Trim(new Char[] { '[', ']' })
+					benutzername.Trim(new Char[] { '[', ']' })
 				);
 				if (selectedIndex > -1)
 				{

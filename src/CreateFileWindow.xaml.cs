@@ -8,7 +8,7 @@ namespace USBSecure_V1._0
 {
     public partial class CreateFileWindow : Window
     {
-        public MainWindow mainWindowRef2 = Application.Current.MainWindow as MainWindow;
+        public MainWindow mainWindowRef = Application.Current.MainWindow as MainWindow;
 
         /// <summary>
         /// The draft can only replace usb.cfg, so taking it over is enabled only while usb.cfg is
@@ -37,24 +37,24 @@ namespace USBSecure_V1._0
                 return;
             }
 
-            if (mainWindowRef2.file_in_use == false)
+            if (mainWindowRef.file_in_use == false)
             {
-                if (mainWindowRef2.serverHasWritePermission)
+                if (mainWindowRef.serverHasWritePermission)
                 {
-                    mainWindowRef2.FileCopy();
+                    mainWindowRef.FileCopy();
                 }
                 // sr is null when no usb.cfg existed yet.
-                if (mainWindowRef2.sr != null)
+                if (mainWindowRef.sr != null)
                 {
-                    mainWindowRef2.sr.Close();
+                    mainWindowRef.sr.Close();
                 }
-                StreamWriter newSW = new StreamWriter(File.Open(mainWindowRef2.path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read), Encoding.Default);
+                StreamWriter newSW = new StreamWriter(File.Open(mainWindowRef.path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read), Encoding.Default);
                 newSW.Write(TextBoxcfgErstellen.Text.Replace("\r", "").Replace("\n", Environment.NewLine));
                 newSW.Close();
 
-                mainWindowRef2.enable_buttons = true;
-                mainWindowRef2.Aktualisieren();
-                mainWindowRef2.LabelDateiname.Content = "  " + mainWindowRef2.anzahl_benutzer + this.GetLanguageString(" Benutzer   |   ") + mainWindowRef2.path;
+                mainWindowRef.enable_buttons = true;
+                mainWindowRef.Aktualisieren();
+                mainWindowRef.LabelDateiname.Content = "  " + mainWindowRef.anzahl_benutzer + this.GetLanguageString(" Benutzer   |   ") + mainWindowRef.path;
 
                 MessageBox.Show(this.GetLanguageString("Datei erfolgreich übernommen."));
             }
@@ -72,7 +72,7 @@ namespace USBSecure_V1._0
         public string GetLanguageString(string ToTranslate)
         {
             string sTranslated = ToTranslate;
-            if (mainWindowRef2.USBSecure_Language == "german")
+            if (mainWindowRef.USBSecure_Language == "german")
             {
                 return ToTranslate;
             }

@@ -88,7 +88,7 @@ namespace USBSecure_V1._0
         public bool serverHasWritePermission = true;
         string freigabeOrdner = "Devices$";
         public string own_hostname = "";
-        string ausgewähler_benutzer="";
+        string ausgewählter_benutzer="";
         public string textBoxSearchText="";
         
 
@@ -563,16 +563,16 @@ namespace USBSecure_V1._0
                             // Remembers the edited user so the list can reselect it after reload.
                             // Example: "[bob]\n*" has its last ']' at 4, and Substring(1, 3) is
                             // "bob". This uses the last ']' in the whole text box.
-                            int inde = TextBoxAusgabe.Text.LastIndexOf(']');
+                            int klammerIndex = TextBoxAusgabe.Text.LastIndexOf(']');
 
-                            if (inde > -1)
+                            if (klammerIndex > -1)
                             {
-                                ausgewähler_benutzer = TextBoxAusgabe.Text.Substring(1, inde - 1);
+                                ausgewählter_benutzer = TextBoxAusgabe.Text.Substring(1, klammerIndex - 1);
                             }
                         }
                         else
                         {
-                            ausgewähler_benutzer = TextBoxAusgabe.Text.Trim();
+                            ausgewählter_benutzer = TextBoxAusgabe.Text.Trim();
                         }
                         selected_index = ListBoxWahl.SelectedIndex;
                         if (ListBoxWahl.SelectedItem != null)
@@ -643,10 +643,10 @@ namespace USBSecure_V1._0
 
                     user_deleted = false;
                     user_added = false;
-                    SaveDlgBox dlg2 = new SaveDlgBox("fast");
-                    dlg2.LabelText.Content = GetLanguageString("Änderungen werden gespeichert");
-                    dlg2.Title = GetLanguageString("Konfiguration speichern");
-                    dlg2.ShowDialog();
+                    SaveDlgBox dlg = new SaveDlgBox("fast");
+                    dlg.LabelText.Content = GetLanguageString("Änderungen werden gespeichert");
+                    dlg.Title = GetLanguageString("Konfiguration speichern");
+                    dlg.ShowDialog();
 
                     gl_TextHasChanged = false;
                     ButtonSpeichern.FontWeight = FontWeights.Normal;
@@ -716,17 +716,17 @@ namespace USBSecure_V1._0
                 Aktualisieren();
                 // After the reload, the edited user is selected again by name, since sorting may
                 // have moved its index.
-                if (ausgewähler_benutzer != "")
+                if (ausgewählter_benutzer != "")
                 {
                     for (int i = 0; i < sortednames.Count; i++)
                     {
-                        if (sortednames[i] == ausgewähler_benutzer)
+                        if (sortednames[i] == ausgewählter_benutzer)
                         {
                             savingIndex = i;
                             break;
                         }
                     }
-                    ausgewähler_benutzer = "";
+                    ausgewählter_benutzer = "";
                 }
                 ListBoxWahl.SelectedIndex = savingIndex;
                 if (ListBoxWahl.SelectedItem != null)
@@ -1121,7 +1121,7 @@ namespace USBSecure_V1._0
             // from the sorted blocks, so the two lists stay aligned by index.
             sortedtextblock = new ObservableCollection<string>(sortedtextblock.OrderBy(i => i));    // LINQ Lambda-Funktion sortiert
 
-            int i_1=0;
+            int nameEnd=0;
             for (int i = 0; i < sortedtextblock.Count; i++)
             {
                 if (cfg_file.ToLower() == "usb.cfg")
@@ -1129,20 +1129,20 @@ namespace USBSecure_V1._0
                     // The name is taken up to the first ']'. Example: "[bob]\n*" gives index 4,
                     // Substring "[bob", and after TrimStart "bob". A block without ']' adds no
                     // name, which would shift sortednames against sortedtextblock.
-                    i_1 = sortedtextblock[i].IndexOf(']');     // [0] führte zu Problem mit Umlauten
-                    if (i_1 >= 0)
+                    nameEnd = sortedtextblock[i].IndexOf(']');     // [0] führte zu Problem mit Umlauten
+                    if (nameEnd >= 0)
                     {
-                        sortednames.Add(sortedtextblock[i].Substring(0, i_1).TrimStart('[', ']'));
+                        sortednames.Add(sortedtextblock[i].Substring(0, nameEnd).TrimStart('[', ']'));
                     }
                 }
                 else
                 {
                     // For non-usb files, the name is the first line of the block. A block with no
                     // '\n' adds no name and breaks the index alignment in the same way.
-                    i_1 = sortedtextblock[i].IndexOf('\n');     // [0] führte zu Problem mit Umlauten
-                    if (i_1 >= 0)
+                    nameEnd = sortedtextblock[i].IndexOf('\n');     // [0] führte zu Problem mit Umlauten
+                    if (nameEnd >= 0)
                     {
-                        sortednames.Add(sortedtextblock[i].Substring(0, i_1).Trim('\n'));
+                        sortednames.Add(sortedtextblock[i].Substring(0, nameEnd).Trim('\n'));
                     }
                 }
             }
@@ -1321,8 +1321,8 @@ namespace USBSecure_V1._0
                             // Creating and deleting a Test folder on the share is the
                             // write-permission probe. Any failure switches the whole session to
                             // read-only.
-                            Directory.CreateDirectory(@"\\" + server + @"\Devices$\Test");
-                            Directory.Delete(@"\\" + server + @"\Devices$\Test");
+                            Directory.CreateDirectory(@"\\" + server + @"\" + freigabeOrdner + @"\Test");
+                            Directory.Delete(@"\\" + server + @"\" + freigabeOrdner + @"\Test");
                         }
                         catch (Exception)
                         {
@@ -1813,8 +1813,8 @@ namespace USBSecure_V1._0
                         {
                             change = true;
 
-                            int leerzeilen1 = tempTBArr[i].Split('\n').Length;
-                            int leerzeilen2 = sortedtextblock[i + 1].Split('\n').Length;
+                            int zeilenVorher = tempTBArr[i].Split('\n').Length;
+                            int zeilenNachher = sortedtextblock[i + 1].Split('\n').Length;
                             string stringMsg = "";
                             if (user_deleted || user_added)
                             {
@@ -1831,13 +1831,13 @@ namespace USBSecure_V1._0
                                     stringMsg = "Mindestens " + deleted_users_count + " Benutzer wurde(n) gelöscht.\n";
                                 }
                             }
-                            if (leerzeilen1 > leerzeilen2)
+                            if (zeilenVorher > zeilenNachher)
                             {
-                                stringMsg = stringMsg + "Mindestens " + (leerzeilen1 - leerzeilen2) + " Zeile(n) wurde(n) in der Datei " + cfg_file + " gelöscht.\nMöchten Sie speichern?";
+                                stringMsg = stringMsg + "Mindestens " + (zeilenVorher - zeilenNachher) + " Zeile(n) wurde(n) in der Datei " + cfg_file + " gelöscht.\nMöchten Sie speichern?";
                             }
-                            else if (leerzeilen1 < leerzeilen2)
+                            else if (zeilenVorher < zeilenNachher)
                             {
-                                stringMsg = stringMsg + "Mindestens " + (leerzeilen2 - leerzeilen1) + " Zeile(n) wurde(n) in der Datei " + cfg_file + " hinzugefügt.\nMöchten Sie speichern?";
+                                stringMsg = stringMsg + "Mindestens " + (zeilenNachher - zeilenVorher) + " Zeile(n) wurde(n) in der Datei " + cfg_file + " hinzugefügt.\nMöchten Sie speichern?";
                             }
                             else
                             {
@@ -2035,7 +2035,7 @@ namespace USBSecure_V1._0
         private void MenuItem_cfgDateiErstellen_Click(object sender, RoutedEventArgs e)
         {
             CreateFileWindow create = new CreateFileWindow();
-            create.mainWindowRef2 = this;
+            create.mainWindowRef = this;
             if (server != "")
             {
 
@@ -2146,7 +2146,7 @@ namespace USBSecure_V1._0
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void MenuItem_usbFullAcccess_Click(object sender, RoutedEventArgs e)
+        private void MenuItem_usbFullAccess_Click(object sender, RoutedEventArgs e)
         {
             UserFullAccess ufa = new UserFullAccess();
             ufa.mainWindowRefUFA = this;
@@ -2167,11 +2167,11 @@ namespace USBSecure_V1._0
             {
                 string[] split = sortedListhelper[i].Split('\n');
 
-                foreach (string linee in split)
+                foreach (string rawLine in split)
                 {
-                    string line = linee.Trim(' ', '\t');
+                    string line = rawLine.Trim(' ', '\t');
 
-                    if (!String.IsNullOrWhiteSpace(linee))
+                    if (!String.IsNullOrWhiteSpace(rawLine))
                     {
                         // A line that is exactly "*", or "*" followed by a '#' comment, grants
                         // full USB access.
@@ -2219,16 +2219,16 @@ namespace USBSecure_V1._0
             }
 
             bool found = false;
-            int u_fa_count = 0;
+            int userCount = 0;
             for (int i = 1; i < textblock.Count; i++)
             {
                 string[] split = sortedtextblock[i].Split('\n');
 
-                foreach (string linee in split)
+                foreach (string rawLine in split)
                 {
-                    string line = linee.Trim(' ', '\t');
+                    string line = rawLine.Trim(' ', '\t');
 
-                    if (!String.IsNullOrWhiteSpace(linee))
+                    if (!String.IsNullOrWhiteSpace(rawLine))
                     {
                         // 10 is the length of ">poweruser". Matches the bare entry or the entry
                         // followed by a '#' comment. Example: ">PowerUser  # x" counts.
@@ -2237,7 +2237,7 @@ namespace USBSecure_V1._0
                             if (!ufa.ListBoxUsbUserAccess.Items.Contains(sortednames[i].Trim('[', ']')))        // Duplikate im Array verhindern, falls mehrere Einträge vorliegen
                             {
                                 ufa.ListBoxUsbUserAccess.Items.Add(sortednames[i].Trim('[', ']'));
-                                u_fa_count++;
+                                userCount++;
                                 found = true;
                             }
                         }
@@ -2254,7 +2254,7 @@ namespace USBSecure_V1._0
             }
 
             showPowerUser = true;
-            ufa.LabelUserCount.Content = u_fa_count + GetLanguageString(" Benutzer");
+            ufa.LabelUserCount.Content = userCount + GetLanguageString(" Benutzer");
 
             ufa.ShowDialog();
         }
@@ -2548,8 +2548,8 @@ namespace USBSecure_V1._0
                     // Applying rules means dropping an empty "<computer>.flag" into the
                     // ServiceRestart folder of the DevicesRW$ share. A write error is shown, and
                     // nothing is reported as applied.
-                    StreamWriter fileInUse_flag = new StreamWriter(@"\\" + server + "\\DevicesRW$\\ServiceRestart\\" + ComboBoxApply.Text + ".flag", false, Encoding.Default);
-                    fileInUse_flag.Close();
+                    StreamWriter serviceRestart_flag = new StreamWriter(@"\\" + server + "\\DevicesRW$\\ServiceRestart\\" + ComboBoxApply.Text + ".flag", false, Encoding.Default);
+                    serviceRestart_flag.Close();
                 }
                 catch (Exception exp)
                 {
@@ -2557,10 +2557,10 @@ namespace USBSecure_V1._0
                     return;
                 }
 
-                SaveDlgBox dlg2 = new SaveDlgBox("slow");
-                dlg2.LabelText.Content = GetLanguageString("Konfiguration wird auf '") + ComboBoxApply.Text + GetLanguageString("' angewendet...");
-                dlg2.Title = GetLanguageString("Konfiguration anwenden");
-                dlg2.ShowDialog();
+                SaveDlgBox dlg = new SaveDlgBox("slow");
+                dlg.LabelText.Content = GetLanguageString("Konfiguration wird auf '") + ComboBoxApply.Text + GetLanguageString("' angewendet...");
+                dlg.Title = GetLanguageString("Konfiguration anwenden");
+                dlg.ShowDialog();
 
                 // Keeps the history most-recent-first without duplicates. Every case-insensitive
                 // match is removed, then the entry is re-inserted at the top.
@@ -2578,13 +2578,13 @@ namespace USBSecure_V1._0
                 {
                     // The history is written back to LOCALAPPDATA\temp. Read_ComboBoxHistory loads
                     // it at startup, and a missing file just leaves the list empty.
-                    StreamWriter ford23 = new StreamWriter(Environment.GetEnvironmentVariable("LOCALAPPDATA") + @"\temp\" + "USBSecure_ComboBoxApplyHistory.txt", false, Encoding.Default);
+                    StreamWriter comboBoxHistoryWriter = new StreamWriter(Environment.GetEnvironmentVariable("LOCALAPPDATA") + @"\temp\" + "USBSecure_ComboBoxApplyHistory.txt", false, Encoding.Default);
 
                     for (int i = 0; i < ComboBoxApply.Items.Count; i++)
                     {
-                        ford23.WriteLine(ComboBoxApply.Items[i].ToString());
+                        comboBoxHistoryWriter.WriteLine(ComboBoxApply.Items[i].ToString());
                     }
-                    ford23.Close();
+                    comboBoxHistoryWriter.Close();
                 }
                 catch (Exception)
                 { }
@@ -3307,9 +3307,9 @@ namespace USBSecure_V1._0
 
         private void GetOsDefaultLanguage()
         {
-            RegistryKey sk2 = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Nls\Language");
+            RegistryKey languageKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Nls\Language");
 
-            if (sk2.GetValue("InstallLanguage").ToString() == "0407")
+            if (languageKey.GetValue("InstallLanguage").ToString() == "0407")
             {
                 USBSecure_Language = "german";
             }
